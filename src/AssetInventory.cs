@@ -142,39 +142,36 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                 // collection is skipped.
                 if (response.DeviceKey == new DeviceKey(AssetType.AR442, "ARH"))
                 {
-                    var msg = e.Message as Response;
-
-                    if (msg is Response && msg.Content is Asset && msg.Status == ResponseStatusType.OK && msg.Message == "OK")
+                    if (ValidateRequest(RequestType.InsertOrAppend, response, out Exception ex))
                     {
-                        if (ValidateRequest(RequestType.InsertOrAppend, response, out Exception ex))
+                        // Reloads from the status map first, so the batch holds the current
+                        // stored units plus the new one.
+                        GetAssets();
+                        var detectionUnitsList = detectionunitsCache;
+                        // This list is the cache itself, so the request asset stays in the
+                        // cache, and is sent with the stored units, until the next GetAssets
+                        // call replaces it.
+                        detectionUnitsList.Add(response);
+                        // The loop below indexes assets in step with detectionUnitsList, so
+                        // the mapper must return exactly one LprAsset per Asset, in the same
+                        // order.
+                        var assets = mapper.Map<List<LprAsset>>(detectionUnitsList);
+
+                        for (int i = 0; i < detectionUnitsList.Count; i++)
                         {
-                            // Reloads from the status map first, so the batch holds the current
-                            // stored units plus the new one.
-                            GetAssets();
-                            var detectionUnitsList = detectionunitsCache;
-                            // This list is the cache itself, so the request asset stays in the
-                            // cache, and is sent with the stored units, until the next GetAssets
-                            // call replaces it.
-                            detectionUnitsList.Add(response);
-                            // The loop below indexes assets in step with detectionUnitsList, so
-                            // the mapper must return exactly one LprAsset per Asset, in the same
-                            // order.
-                            var assets = mapper.Map<List<LprAsset>>(detectionUnitsList);
-
-                            for (int i = 0; i < detectionUnitsList.Count; i++)
-                            {
-                                var parameter = new SimpleParameter();
-                                // Every asset is tagged "ARH", the same value as the device key
-                                // the units are loaded by.
-                                parameter.Key = "Detection unit type";
-                                parameter.Value = "ARH";
-                                assets[i].Parameters.Add(parameter);
-                                Logger.Debug($"[{i + 1}/{detectionUnitsList.Count}] Getting asset info of asset {detectionUnitsList[i].Uid}");
-                            }
-
-                            assetSender.SendLprAsset(assets);
+                            var parameter = new SimpleParameter();
+                            // Every asset is tagged "ARH", the same value as the device key
+                            // the units are loaded by.
+                            parameter.Key = "Detection unit type";
+                            parameter.Value = "ARH";
+                            assets[i].Parameters.Add(parameter);
+                            Logger.Debug($"[{i + 1}/{detectionUnitsList.Count}] Getting asset info of asset {detectionUnitsList[i].Uid}");
                         }
 
+                        assetSender.SendLprAsset(assets);
+                    }
+                    else
+                    {
                         Logger.Warn($"Error procesing request {request.Type}. {ex.Message}");
                     }
                 }
@@ -222,7 +219,6 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
         /// </summary>
         private void GetAssets()
         {
-            detectionunitsCache.Clear();
             detectionunitsCache = LoadDetectionUnits();
         }
 

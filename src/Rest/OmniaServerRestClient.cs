@@ -1,0 +1,6 @@
+namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Rest
+{
+    public class OmniaServerRestClient : IOmniaServerRestClient
+    {
+    }
+}
