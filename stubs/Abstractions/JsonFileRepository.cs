@@ -35,7 +35,8 @@ namespace Braroro.Elvovia.TC.Libs.Abstractions.DataPersistence
         public void Save(List<T> entries)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(this.path));
-            File.WriteAllText(this.path, this.serializer.Serialize(entries));
+            File.WriteAllText(this.path + ".tmp", this.serializer.Serialize(entries));
+            File.Move(this.path + ".tmp", this.path, true);
         }
     }
 }

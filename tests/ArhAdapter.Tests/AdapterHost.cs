@@ -54,7 +54,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
             Assert.True(condition());
         }
 
-        public static Asset Unit(int id, string ipAddress) => new Asset { Id = id, Uid = $"du-{id}", ExternalKey = $"ARH-{id}", Type = AssetType.AR442, DeviceKey = new DeviceKey(AssetType.AR442, "ARH"), IpAddress = ipAddress };
+        public static Asset Unit(int id, string ipAddress = "127.0.0.1") => new Asset { Id = id, Uid = $"du-{id}", ExternalKey = $"ARH-{id}", Type = AssetType.AR442, DeviceKey = new DeviceKey(AssetType.AR442, "ARH"), IpAddress = ipAddress };
 
         public static Asset Detector(int id, int unitId) => new Asset { Id = id, Uid = $"det-{id}", ExternalKey = $"ARH-D{id}", Type = AssetType.Detector, DeviceKey = new DeviceKey(AssetType.Detector, "ARH"), ParentId = unitId };
 

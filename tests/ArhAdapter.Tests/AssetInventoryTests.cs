@@ -15,8 +15,9 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
 
         public AssetInventoryTests()
         {
-            var cyclom = new Asset { Id = 3, Uid = "cy-3", ExternalKey = "CY-3", Type = AssetType.DC_CYCLOM_6, DeviceKey = new DeviceKey(AssetType.DC_CYCLOM_6, "CYCLOM") };
-            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1, "127.0.0.1"), AdapterHost.Unit(2, "127.0.0.2"), cyclom });
+            var cyclom = AdapterHost.Unit(3);
+            cyclom.DeviceKey = new DeviceKey(AssetType.DC_CYCLOM_6, "CYCLOM");
+            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1), AdapterHost.Unit(2), cyclom });
             this.adapter.Build("AssetInventory", "--AssetInventory:Timer=01:00:00").Start();
             AdapterHost.WaitUntil(() => Sent().Count == 1);
         }
@@ -42,26 +43,26 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
         [Fact]
         public void InsertRequestSendsTheStoredUnitsPlusTheNewOne()
         {
-            Request(RequestType.InsertOrAppend, AdapterHost.Unit(4, "127.0.0.4"));
+            Request(RequestType.InsertOrAppend, AdapterHost.Unit(4));
 
             AdapterHost.WaitUntil(() => Sent().Count == 2);
             Assert.Equal(new[] { "du-1", "du-2", "du-4" }, Sent()[1].Select(asset => asset.Uid));
         }
 
         [Fact]
-        public void OnlyValidNewArhAssetsOfAnInsertRequestAreSent()
+        public void EachValidNewArhAssetOfAnInsertRequestIsSentAndNoOtherAsset()
         {
-            var emptyKey = AdapterHost.Unit(5, "127.0.0.5");
+            var emptyKey = AdapterHost.Unit(5);
             emptyKey.ExternalKey = "";
-            var storedKey = AdapterHost.Unit(6, "127.0.0.6");
+            var storedKey = AdapterHost.Unit(6);
             storedKey.ExternalKey = "ARH-1";
-            var otherKey = AdapterHost.Unit(7, "127.0.0.7");
+            var otherKey = AdapterHost.Unit(7);
             otherKey.DeviceKey = new DeviceKey(AssetType.DC_CYCLOM_6, "ARH");
-            Request(RequestType.Replace, AdapterHost.Unit(8, "127.0.0.8"));
-            Request(RequestType.InsertOrAppend, emptyKey, storedKey, otherKey, AdapterHost.Unit(4, "127.0.0.4"));
+            Request(RequestType.Replace, AdapterHost.Unit(8));
+            Request(RequestType.InsertOrAppend, emptyKey, AdapterHost.Unit(4), storedKey, otherKey, AdapterHost.Unit(9));
 
-            AdapterHost.WaitUntil(() => Sent().Count > 1);
-            Assert.Equal(new[] { "du-1", "du-2", "du-4" }, Sent().Skip(1).Single().Select(asset => asset.Uid));
+            AdapterHost.WaitUntil(() => Sent().Count > 2);
+            Assert.Equal(new[] { "du-1 du-2 du-4", "du-1 du-2 du-9" }, Sent().Skip(1).Select(assets => string.Join(" ", assets.Select(asset => asset.Uid))));
         }
 
         public void Dispose() => this.adapter.Dispose();

@@ -16,16 +16,15 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
         [Fact]
         public void PingsTheUnitsSendsTheirStatusesAndKeepsTheAlarmsInLine()
         {
-            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1, "127.0.0.1"), AdapterHost.Detector(11, 1), AdapterHost.Unit(2, "0.0.0.0"), AdapterHost.Detector(21, 2) });
+            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1), AdapterHost.Detector(11, 1), AdapterHost.Unit(2, "0.0.0.0"), AdapterHost.Detector(21, 2) });
             var koAlarm = new Alarm { Uid = "alarm-1", AssociatedAsset = "det-11", Code = "DIAGNOSTIC", Parameters = new List<Parameter> { new Parameter { Key = "Details", Value = "KO" } } };
             this.adapter.Write("alarms.json", new[] { koAlarm });
 
             this.adapter.Build("DiagnosticTask", "--DiagnosticTask:Timer=00:00:00.500").Start();
 
             AdapterHost.WaitUntil(() => Statuses().Count >= 12);
-            var online = (int)WellKnownDetectionUnitStatusType.Online;
-            var ofline = (int)WellKnownDetectionUnitStatusType.Ofline;
-            Assert.Equal(new[] { $"det-11={(int)WellKnownTrafficDetectorStatusType.OK}", $"det-21={(int)WellKnownTrafficDetectorStatusType.KO}", $"du-1={online}", $"du-2={ofline}" }, Statuses().Distinct().OrderBy(status => status));
+            // Online and OK are 1, Ofline and KO are 2.
+            Assert.Equal(new[] { "det-11=1", "det-21=2", "du-1=1", "du-2=2" }, Statuses().Distinct().OrderBy(status => status));
             var alarms = this.adapter.Read<List<Alarm>>("alarms.json");
             Assert.NotNull(alarms.Single(alarm => alarm.Uid == "alarm-1").EndTime);
             var opened = alarms.Single(alarm => alarm.AssociatedAsset == "det-21");
@@ -35,9 +34,9 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
         [Fact]
         public void WithTheAdapterCacheAUnitAddedAfterTheStartIsNotPinged()
         {
-            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1, "127.0.0.1") });
+            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1) });
             var host = this.adapter.Build("DiagnosticTask", "--DiagnosticTask:Timer=00:00:00.500", "--DiagnosticTask:EnableAdapterCache=true");
-            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1, "127.0.0.1"), AdapterHost.Unit(9, "127.0.0.1") });
+            this.adapter.Write("assets.json", new[] { AdapterHost.Unit(1), AdapterHost.Unit(9) });
 
             host.Start();
 

@@ -18,7 +18,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
         private static AdapterHost Adapter(params Transit[] transits)
         {
             var adapter = new AdapterHost();
-            adapter.Write("assets.json", new[] { AdapterHost.Unit(1, "127.0.0.1"), AdapterHost.Detector(11, 1), AdapterHost.Detector(12, 1), AdapterHost.Unit(2, "127.0.0.2"), AdapterHost.Detector(21, 2), AdapterHost.Unit(3, "127.0.0.3") });
+            adapter.Write("assets.json", new[] { AdapterHost.Unit(1), AdapterHost.Detector(11, 1), AdapterHost.Detector(12, 1), AdapterHost.Unit(2), AdapterHost.Detector(21, 2), AdapterHost.Unit(3) });
             adapter.Write("transits.json", transits);
             return adapter;
         }
