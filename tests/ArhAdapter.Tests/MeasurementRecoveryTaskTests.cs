@@ -45,8 +45,9 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tests
             {
                 adapter.Build("MeasurementRecoveryTask").Start();
 
-                AdapterHost.WaitUntil(() => Sent(adapter).Count == 1);
+                AdapterHost.WaitUntil(() => adapter.Read<List<Transit>>("transits.json").Count == 1);
                 Assert.Equal(3, adapter.Read<List<Transit>>("transits.json").Single().DetectionUnitId);
+                Assert.Single(Sent(adapter));
             }
 
             using (var adapter = Adapter(Transit(1, 11, First)))
