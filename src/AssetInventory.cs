@@ -146,8 +146,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                     {
                         // Reloads from the status map first, so the batch holds the current
                         // stored units plus the new one.
-                        GetAssets();
-                        var detectionUnitsList = detectionunitsCache;
+                        var detectionUnitsList = GetAssets();
                         // This list is the cache itself, so the request asset stays in the
                         // cache, and is sent with the stored units, until the next GetAssets
                         // call replaces it.
@@ -180,8 +179,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
 
         protected override void OnTimerElapsed(object state)
         {
-            GetAssets();
-            var detectionUnitsList = detectionunitsCache;
+            var detectionUnitsList = GetAssets();
             // With no stored units nothing is mapped or sent.
             if (!detectionUnitsList.Any())
             {
@@ -214,12 +212,12 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
         private List<Asset> LoadDetectionUnits() => statusMap.Asset.GetAll(new DeviceKey(AssetType.AR442, "ARH")).ToList();
 
         /// <summary>
-        /// The cache reference is replaced, not refilled, so callers must read detectionunitsCache
-        /// after this call rather than keep an earlier reference.
+        /// The cache reference is replaced, not refilled; callers use the list returned, as another
+        /// thread may replace detectionunitsCache before they read it.
         /// </summary>
-        private void GetAssets()
+        private List<Asset> GetAssets()
         {
-            detectionunitsCache = LoadDetectionUnits();
+            return detectionunitsCache = LoadDetectionUnits();
         }
 
         protected override void Dispose(bool disposing)

@@ -109,8 +109,6 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                 pinger.SendAsync();
             }
 
-            this.alarmCache.Flush();
-
             Logger.Info("Work done.");
         }
 
@@ -156,6 +154,9 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                 {
                     Logger.Warn("Detectors not found for detection unit " + detectionUnit.Uid);
                 }
+
+                // Flushed here, once this unit's alarms are set, as the tick returns before the pings end.
+                this.alarmCache.Flush();
             }
             catch (Exception ex)
             {
