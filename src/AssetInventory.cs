@@ -37,9 +37,9 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
         private readonly IOmniaServerRestClient omniaServerClient;
         private readonly IAssetSender assetSender;
 
-        private readonly ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> diagnosticUntDiagnosticCache;
+        private readonly ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> detectionUnitDiagnosticCache;
 
-        protected List<Asset> detectionunitsCache = new List<Asset>();
+        protected List<Asset> detectionUnitsCache = new List<Asset>();
         protected Dictionary<string, List<Asset>> detectorsCache = new Dictionary<string, List<Asset>>();
         private readonly IStatusMap statusMap;
 
@@ -51,13 +51,13 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
             IAssetSender assetSender,
             IMapperResolver mapper,
             IJsonSerializer serializer,
-            ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> diagnosticUntDiagnosticCache,
+            ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> detectionUnitDiagnosticCache,
             IStatusMap statusMap)
         {
             this.messageBroker = messageBroker ?? throw new ArgumentNullException(nameof(messageBroker));
             this.config = config ?? throw new ArgumentNullException(nameof(config));
             this.omniaServerClient = omniaServerClient ?? throw new ArgumentNullException(nameof(omniaServerClient));
-            this.diagnosticUntDiagnosticCache = diagnosticUntDiagnosticCache ?? throw new ArgumentNullException(nameof(diagnosticUntDiagnosticCache));
+            this.detectionUnitDiagnosticCache = detectionUnitDiagnosticCache ?? throw new ArgumentNullException(nameof(detectionUnitDiagnosticCache));
             this.assetSender = assetSender ?? throw new ArgumentNullException(nameof(assetSender));
             this.statusMap = statusMap ?? throw new ArgumentNullException(nameof(statusMap));
             this.mapper = mapper ?? throw new ArgumentNullException(nameof(mapper));
@@ -213,11 +213,11 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
 
         /// <summary>
         /// The cache reference is replaced, not refilled; callers use the list returned, as another
-        /// thread may replace detectionunitsCache before they read it.
+        /// thread may replace detectionUnitsCache before they read it.
         /// </summary>
         private List<Asset> GetAssets()
         {
-            return detectionunitsCache = LoadDetectionUnits();
+            return detectionUnitsCache = LoadDetectionUnits();
         }
 
         protected override void Dispose(bool disposing)

@@ -36,7 +36,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
         private readonly IAlarmManagerClient alarmManagerClient;
         private readonly IOmniaServerRestClient omniaServerClient;
         private readonly IDetectorsCache detectorsCache;
-        private readonly ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> diagnosticUntDiagnosticCache;
+        private readonly ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> detectionUnitDiagnosticCache;
         private readonly object locker = new object();
 
         public DiagnosticTask(
@@ -46,13 +46,13 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
             IDetectorsCache detectorsCache,
             IAlarmManagerClient alarmManagerClient,
             IAlarmCache alarmCache,
-            ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> diagnosticUntDiagnosticCache)
+            ConcurrentDictionary<string, WellKnownDetectionUnitStatusType> detectionUnitDiagnosticCache)
         {
             this.messageBroker = messageBroker ?? throw new ArgumentNullException(nameof(messageBroker));
             this.config = config ?? throw new ArgumentNullException(nameof(config));
             this.omniaServerClient = omniaServerClient ?? throw new ArgumentNullException(nameof(omniaServerClient));
             this.detectorsCache = detectorsCache ?? throw new ArgumentNullException(nameof(detectorsCache));
-            this.diagnosticUntDiagnosticCache = diagnosticUntDiagnosticCache ?? throw new ArgumentNullException(nameof(diagnosticUntDiagnosticCache));
+            this.detectionUnitDiagnosticCache = detectionUnitDiagnosticCache ?? throw new ArgumentNullException(nameof(detectionUnitDiagnosticCache));
             this.alarmManagerClient = alarmManagerClient ?? throw new ArgumentNullException(nameof(alarmManagerClient));
             this.alarmCache = alarmCache ?? throw new ArgumentNullException(nameof(alarmCache));
         }
@@ -134,7 +134,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                     {
                         // This records the unit's status under each detector's Uid in the injected
                         // shared dictionary, overwriting the previous value.
-                        diagnosticUntDiagnosticCache.AddOrUpdate(detector.Uid, status);
+                        detectionUnitDiagnosticCache.AddOrUpdate(detector.Uid, status);
                         WellKnownTrafficDetectorStatusType statusInternal = WellKnownTrafficDetectorStatusType.Unknown;
                         // The unit status maps to a detector status: Online becomes OK, Ofline
                         // becomes KO.
