@@ -128,7 +128,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
         {
             // Only InsertOrAppend requests carrying an AssetCollection are handled; all other
             // messages are dropped without logging.
-            if (!(e.Message is Request request && request.Content is AssetCollection responses
+            if (!(e.Message is Request request && request.Content is AssetCollection requestAssets
                 && request.Type == RequestType.InsertOrAppend))
             {
                 return;
@@ -136,13 +136,13 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
 
             Logger.Info($"Processing {request}");
 
-            foreach (var response in responses)
+            foreach (var requestAsset in requestAssets)
             {
                 // Only assets under the AR442 "ARH" device key are processed; the rest of the
                 // collection is skipped.
-                if (response.DeviceKey == new DeviceKey(AssetType.AR442, "ARH"))
+                if (requestAsset.DeviceKey == new DeviceKey(AssetType.AR442, "ARH"))
                 {
-                    if (ValidateRequest(RequestType.InsertOrAppend, response, out Exception ex))
+                    if (ValidateRequest(RequestType.InsertOrAppend, requestAsset, out Exception ex))
                     {
                         // Reloads from the status map first, so the batch holds the current
                         // stored units plus the new one.
@@ -150,7 +150,7 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                         // This list is the cache itself, so the request asset stays in the
                         // cache, and is sent with the stored units, until the next GetAssets
                         // call replaces it.
-                        detectionUnitsList.Add(response);
+                        detectionUnitsList.Add(requestAsset);
                         // The loop below indexes assets in step with detectionUnitsList, so
                         // the mapper must return exactly one LprAsset per Asset, in the same
                         // order.
