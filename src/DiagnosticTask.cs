@@ -135,19 +135,19 @@ namespace Braroro.Elvovia.TC.Omnia.ArhAdapter.Tasks
                         // This records the unit's status under each detector's Uid in the injected
                         // shared dictionary, overwriting the previous value.
                         detectionUnitDiagnosticCache.AddOrUpdate(detector.Uid, status);
-                        WellKnownTrafficDetectorStatusType statusInternal = WellKnownTrafficDetectorStatusType.Unknown;
+                        WellKnownTrafficDetectorStatusType detectorStatus = WellKnownTrafficDetectorStatusType.Unknown;
                         // The unit status maps to a detector status: Online becomes OK, Ofline
                         // becomes KO.
                         switch (status)
                         {
                             case WellKnownDetectionUnitStatusType.Online:
-                                statusInternal = WellKnownTrafficDetectorStatusType.OK; break;
+                                detectorStatus = WellKnownTrafficDetectorStatusType.OK; break;
                             case WellKnownDetectionUnitStatusType.Ofline:
-                                statusInternal = WellKnownTrafficDetectorStatusType.KO; break;
+                                detectorStatus = WellKnownTrafficDetectorStatusType.KO; break;
                             case WellKnownDetectionUnitStatusType.Unknown:
-                                statusInternal = WellKnownTrafficDetectorStatusType.Unknown; break;
+                                detectorStatus = WellKnownTrafficDetectorStatusType.Unknown; break;
                         }
-                        SendDetectorDiagnosticStatus(statusInternal, detector, AssetType.Detector);
+                        SendDetectorDiagnosticStatus(detectorStatus, detector, AssetType.Detector);
                     }
                 }
                 else
